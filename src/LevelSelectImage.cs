@@ -1,0 +1,95 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Level-select tile; only defused levels and the next level respond to pointer events.
+/// </summary>
+public class LevelSelectImage : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler {
+    [SerializeField] private Animator _HighlightImageAnimator;
+    [SerializeField] private Text _LevelNameField;
+    [SerializeField] private Image _Border;
+
+    Levels.Iterator _LevelIndex;
+
+    public LevelInfo Level {
+        get { return _LevelIndex.CurrentLevel; }
+    }
+
+    public Levels.Iterator LevelIndex {
+        get {
+            return _LevelIndex;
+        }
+        // Setting the index refreshes sprite, name, border and animator state, so it must point at
+        // a real level.
+        set {
+            _LevelIndex = value;
+            GetComponent<Image>().sprite = Level.BoardSprite;
+            _LevelNameField.text = Level.SceneName;
+            _Border.color = Level.BorderColor;
+
+            GetComponent<Animator>().SetBool("Visible", true);
+            // SolveState 0 is locked, 1 is the next playable level, 2 is defused; being the next
+            // level overrides defused.
+            int solveStateInt = 0;
+            switch (Level.Stats.CurrentAccess)
+            {
+                case PersistentLevelInfo.Access.Completed:
+                case PersistentLevelInfo.Access.Aced:
+                    solveStateInt = 2;
+                    break;
+                case PersistentLevelInfo.Access.Unavailable:
+                    solveStateInt = 0;
+                    break;
+                default:
+                    break;
+            }
+            if (_LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+            {
+                solveStateInt = 1;
+            }
+            GetComponent<Animator>().SetInteger("SolveState", solveStateInt);
+        }
+    }
+
+    void Start () 
+	{
+	}
+	
+	void Update () 
+	{
+	}
+
+    #region Select Functions
+
+    public void OnPointerEnter(PointerEventData ped)
+    {
+        _HighlightImageAnimator.SetBool("Visible", true);
+
+        // Enter and exit use the same test so a shown button cursor is always turned off again.
+        if (Level.Stats.Defused || LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+        {
+            MonoBehaviourSingleton<MetaGame>.Instance.DisplayButtonCursor();
+        }
+    }
+
+    public void OnPointerExit(PointerEventData ped)
+    {
+        _HighlightImageAnimator.SetBool("Visible", false);
+
+        if (Level.Stats.Defused || LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+        {
+            MonoBehaviourSingleton<MetaGame>.Instance.StopDisplayButtonCursor();
+        }
+    }
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        if (Level.Stats.Defused || LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+        {
+            MonoBehaviourSingleton<MetaGame>.Instance.PlayLevel(_LevelIndex);
+        }
+    }
+
+    #endregion
+}
