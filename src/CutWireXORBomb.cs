@@ -55,13 +55,13 @@ public class CutWireXORBomb : GameScriptBehaviour
         yield return new WaitForSeconds(2f);
         yield return
             MainUI.Instance.FBIGuyDialogBox.Say("This is strange, there doesn't seem to be a way to DISARM this bomb...",
-                location: MainUI.DialogBoxLocation.Right);
+                loc: MainUI.DialogBoxLocation.Right);
         yield return
             MainUI.Instance.FBIGuyDialogBox.Say("Wait, I think you can cut one of those wires!",
-                location: MainUI.DialogBoxLocation.Center);
+                loc: MainUI.DialogBoxLocation.Center);
         yield return
             MainUI.Instance.FBIGuyDialogBox.Say("Be careful, cut the wrong wire and we're toast!",
-                location: MainUI.DialogBoxLocation.Center);
+                loc: MainUI.DialogBoxLocation.Center);
 
         Wire.Cutable = true;
     }

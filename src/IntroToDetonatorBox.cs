@@ -89,11 +89,11 @@ public class IntroToDetonatorBox : GameScriptBehaviour
         	"Ok", () => DetonationBox.CurrentState == DetonationBox.State.Disarmed);
 
         var ret = WinLoseState.Lose;
-        // Polls once per frame until the box leaves every state other than Initialized, Disarmed
-        // and Detonated; Initialized counts as a win too.
+        // Polls once per frame until the box is Off, Disarmed or Detonated; Off (power cut) counts
+        // as a win too, as in the box's own WaitUntilDisarmedOrDetonated.
         while (true) {
             switch (DetonationBox.CurrentState) {
-            case DetonationBox.State.Initialized:
+            case DetonationBox.State.Off:
             case DetonationBox.State.Disarmed:
                 ret = WinLoseState.Win;
                 goto end_sash;

@@ -306,6 +306,12 @@ public class Levels
         }
     }
 
+    // The animators' SolveState values, as LevelSelectImage sets them.
+    public class LevelStats
+    {
+        public enum SolveState { Locked, Next, Solved }
+    }
+
     [System.Serializable]
     public class FlatLevelStats
     {

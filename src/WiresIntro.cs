@@ -41,7 +41,7 @@ public class WiresIntro : GameScriptBehaviour
 		// The Ok button is gated on every wire being cut; with an empty Wires array All returns
 		// true and the step passes at once.
 		yield return MainUI.Instance.TutorialBox.ShowModal(BottomMarker, 
-			"Go ahead, turn all four LEDS off!", "Ok", predicate : () =>
+			"Go ahead, turn all four LEDS off!", "Ok", skipCondition : () =>
 				Wires.All(w => w.IsCut));
 
 		WireBox.Hide();

@@ -1,0 +1,2 @@
+// The level scripts say "using Extensions;"; the extension methods themselves are global.
+namespace Extensions {}

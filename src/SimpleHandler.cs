@@ -1,0 +1,4 @@
+/// <summary>
+/// Handler with no arguments, as for the board clock's events.
+/// </summary>
+public delegate void SimpleHandler();
