@@ -62,6 +62,18 @@ public sealed class CellPhone : PartBase
 		return Circuit.Heartbeats && _CurrentState == State.Boom;
 	}
 
+	void OnEnable()
+	{
+		if (Application.isPlaying)
+			Circuit.SignalTriggered += ForceComputeOutputState;
+	}
+
+	void OnDisable()
+	{
+		if (Application.isPlaying && Circuit != null)
+			Circuit.SignalTriggered -= ForceComputeOutputState;
+	}
+
 	protected override void Start()
 	{
 		base.Start();

@@ -74,6 +74,16 @@ public sealed class DetonationBox : PartBase {
 		return _OutputState;
 	}
 
+	private void OnEnable() {
+		if (Application.isPlaying)
+			Circuit.SignalTriggered += ForceComputeOutputState;
+	}
+
+	private void OnDisable() {
+		if (Application.isPlaying && Circuit != null)
+			Circuit.SignalTriggered -= ForceComputeOutputState;
+	}
+
 	protected override void Start() {
 		base.Start();
 

@@ -71,6 +71,16 @@ public sealed class Detonator : PartBase {
 		return _SendSpark;
 	}
 
+	private void OnEnable() {
+		if (Application.isPlaying)
+			Circuit.SignalTriggered += ForceComputeOutputState;
+	}
+
+	private void OnDisable() {
+		if (Application.isPlaying && Circuit != null)
+			Circuit.SignalTriggered -= ForceComputeOutputState;
+	}
+
 	public Coroutine WaitUntilDisarmedOrDetonated(Action<WinLoseState> winLoseAction) {
 		return StartCoroutine(WaitUntilDisarmedOrDetonatedCr(winLoseAction));
 	}

@@ -36,7 +36,7 @@ public sealed class ELatch : Switch {
 
 	private void OnEndOfTick() {
 		// Set wins when both set and reset are high.
-		if (_LastSetState && !State)
+		if (_LastSetState)
 			SetState(true);
 		else if (_LastResetState && State)
 			SetState(false);

@@ -159,8 +159,8 @@ public sealed class Timer : PartBase {
             } else {
               _UnchangedTickCounter++;
             }
-            // Beeps only while not stalled.
-            if( IsRunning ) PlayBeeps( wasCountedDown );
+            // Beeps only while not stalled, or on the count that finished it.
+            if( IsRunning || wasCountedDown ) PlayBeeps( wasCountedDown );
           }
         } else {
           KillTimer();

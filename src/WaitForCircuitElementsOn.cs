@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -24,5 +26,51 @@ public class WaitForCircuitElementsOn : MonoBehaviour
 	/// </summary>
 	private void Start() 
 	{
+		StartCoroutine(WaitForAllOn());
+	}
+
+	/// <summary>
+	/// Checks once a frame; with _PulseIsOk an element that was on at the end of a tick since the
+	/// last check counts as on too.
+	/// </summary>
+	private IEnumerator WaitForAllOn()
+	{
+		var wasOn = new bool[_CircuitElements.Length];
+		SimpleHandler recordPulses = () =>
+		{
+			for (int i = 0; i < _CircuitElements.Length; i++)
+				wasOn[i] |= IsOn(_CircuitElements[i]);
+		};
+		var circuits = _CircuitElements.Select(e => e.Circuit).Distinct().ToArray();
+		if (_PulseIsOk)
+			foreach (var circuit in circuits)
+				circuit.EndOfTick += recordPulses;
+
+		var allOn = false;
+		while (!allOn)
+		{
+			yield return null;
+			allOn = true;
+			for (int i = 0; i < _CircuitElements.Length; i++)
+			{
+				allOn &= wasOn[i] || IsOn(_CircuitElements[i]);
+				wasOn[i] = false;
+			}
+		}
+
+		foreach (var circuit in circuits)
+			circuit.EndOfTick -= recordPulses;
+
+		yield return new WaitForSeconds(_Delay);
+		_AllElementsOnEvent.Invoke();
+	}
+
+	private static bool IsOn(CircuitElement element)
+	{
+		var pin = element as Pin;
+		if (pin != null)
+			return pin.CurrentState;
+		var part = element as PartBase;
+		return part != null && part.OutputState;
 	}
 }
