@@ -62,6 +62,7 @@ public class LevelSelectMenu : MonoBehaviour
             _CurrentPage++;
 
             GetComponent<Animator>().SetTrigger("NextPage");
+            UpdatePageButtons();
         }
     }
 
@@ -71,6 +72,7 @@ public class LevelSelectMenu : MonoBehaviour
             _CurrentPage--;
 
             GetComponent<Animator>().SetTrigger("PrevPage");
+            UpdatePageButtons();
         }
     }
 
