@@ -37,13 +37,14 @@ namespace Example
             camera.tag = "MainCamera";
             camera.transform.localPosition = new Vector3(0, 0, -0.8f);
 
-            var music = new GameObject("Music").AddComponent<AudioSource>();
+            var music = new GameObject("Music", typeof(KeepMusic)).AddComponent<AudioSource>();
             var breathing = new GameObject("Breathing").AddComponent<AudioSource>();
 
             // Main UI and its screens, back to front.
             var ui = Ui("Main UI", null).AddComponent<MainUI>();
             ui.gameObject.AddComponent<Canvas>();
             var root = ui.transform;
+            Label(root, "FPS", "").gameObject.AddComponent<FPS>();
 
             var background = Screen("Background", "Background", root, true);
             background.AddComponent<Image>();
@@ -357,6 +358,11 @@ namespace Example
             var go = Ui(name, parent);
             go.AddComponent<Image>();
             var button = go.AddComponent<Button>();
+            go.AddComponent<AudioSource>();
+            var sounds = go.AddComponent<ButtonSounds>();
+            sounds.OnHoverSound = Sound("Hover");
+            sounds.OffHoverSound = Sound("Unhover");
+            sounds.ClickSound = Sound("Click");
             Label(go.transform, "Label", label);
             if (onClick != null) button.onClick.AddListener(onClick);
             return button;

@@ -16,8 +16,9 @@ namespace Example
     /// A click finds the shown, active object with that name, or a clickable one whose label reads so;
     /// when several match, the one on the screen drawn last (on top) wins, and UI wins over board parts;
     /// nothing behind an opaque screen (a full-screen menu, the fader) can be clicked.
-    /// Only what can be clicked counts: a Button or Toggle gets OnPointerClick as the UI sends it; else any
-    /// pointer click handler (a level tile) gets it; else a board part's own button (a wire's cut button);
+    /// Only what can be clicked counts: the pointer enters it and is pressed, as the mouse moves onto it;
+    /// then a Button or Toggle gets OnPointerClick as the UI sends it; else any pointer click handler
+    /// (a level tile) gets it; else a board part's own button (a wire's cut button);
     /// else an object with a collider gets OnMouseDown and OnMouseUp as a mouse click on it (the mouse button
     /// held between them, for one frame).
     /// After an action, frames run until the screens have not changed for QuietSeconds of game time (at
@@ -218,12 +219,23 @@ namespace Example
             return collider != null && collider.enabled ? collider : null;
         }
 
+        static GameObject s_Hovered;
+
+        /// <summary>As the mouse does: the pointer leaves what it was over and enters this, is pressed, then clicks.</summary>
         static void Send(GameObject go)
         {
+            var data = new PointerEventData();
+            if (s_Hovered != go)
+            {
+                if (s_Hovered != null) foreach (var exit in s_Hovered.GetComponents<IPointerExitHandler>()) exit.OnPointerExit(data);
+                s_Hovered = go;
+                foreach (var enter in go.GetComponents<IPointerEnterHandler>()) enter.OnPointerEnter(data);
+            }
+            foreach (var down in go.GetComponents<IPointerDownHandler>()) down.OnPointerDown(data);
             var click = go.GetComponent<IPointerClickHandler>() ?? CutButton(go);
             if (click != null)
             {
-                click.OnPointerClick(new PointerEventData());
+                click.OnPointerClick(data);
                 return;
             }
             Host.MouseHeld = true;
