@@ -30,9 +30,7 @@ public class CameraTilt : MonoBehaviour
 
         while (true)
         {
-            // Tilt is an offset on the start rotation, unlike the blend, which aims at the raw
-            // target; the jump equals startEuler.
-            this.transform.localEulerAngles = ComputeTargetEuler() + startEuler;
+            this.transform.localEulerAngles = ComputeTargetEuler();
             yield return null;
         }
     }
