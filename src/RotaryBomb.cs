@@ -33,7 +33,7 @@ public class RotaryBomb : GameScriptBehaviour {
             ArmedPin.SetState(false);
         }
 
-        winLoseCallback(WinLoseState.Win);
+        winLoseCallback(DisarmPin.CurrentState ? WinLoseState.Win : WinLoseState.Lose);
     }
 
 }
