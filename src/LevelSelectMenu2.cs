@@ -38,6 +38,7 @@ public class LevelSelectMenu2 : MonoBehaviour
 		_ScrollRect.horizontalNormalizedPosition = 0f;
 
 		GetComponent<Animator>().SetBool("Visible", true);
+		StartCoroutine(GiveRewardsCr());
 	}
 
 	public void Hide()

@@ -146,8 +146,9 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
   public Levels.Iterator NextLevelIndex {
     get {
       var level = FurthestLevelIndex;
-      // After the last level the index wraps back to the start.
-      return level.MoveNext() ? level : Levels.GetIterator();
+      // The furthest level is the next one until it is defused; after the last level the index
+      // wraps back to the start.
+      return (!level.CurrentLevel.Stats.Defused || level.MoveNext()) ? level : Levels.GetIterator();
     }
   }
 
@@ -552,6 +553,8 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
       yield return _MainUI.AcknowledgeNewGame();
 
       _Levels.ResetPersistentData();
+      _FurthestLevelIndex = _Levels.First;
+      SaveFurthestLevelIndex();
 
       yield return StartCoroutine(PlayLevelCr(_Levels.First));
   }
@@ -899,7 +902,9 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
 
   #region Sounds
   public void FadeOutMusicInstant() {
-    _MasterMixer.TransitionToSnapshots(new AudioMixerSnapshot[] { _MusicMutedSnapshot }, new float[] { 1f }, 0);
+    if (!CaptureMode) {
+      _MasterMixer.TransitionToSnapshots(new AudioMixerSnapshot[] { _MusicMutedSnapshot }, new float[] { 1f }, 0);
+    }
   }
 
   public Coroutine FadeOutMusic(Action fadedOutAction) {
@@ -908,7 +913,9 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
 
   public IEnumerator FadeOutMusicCr(Action fadedOutAction) {
     float duration = 0.5f;
-    _MasterMixer.TransitionToSnapshots(new AudioMixerSnapshot[] { _MusicMutedSnapshot }, new float[] { 1f }, duration);
+    if (!CaptureMode) {
+      _MasterMixer.TransitionToSnapshots(new AudioMixerSnapshot[] { _MusicMutedSnapshot }, new float[] { 1f }, duration);
+    }
 
     yield return new WaitForSeconds(duration);
 
