@@ -32,7 +32,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return data?.name; } }
         public int buildIndex { get { return data == null ? -1 : data.buildIndex; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
-        public bool IsValid() { return data != null; }
 
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
@@ -61,11 +60,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index)
         {
             return new Scene(s_Loaded[index]);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(s_Active);
         }
 
         public static bool SetActiveScene(Scene scene)

@@ -21,7 +21,7 @@ namespace UnityEngine
             for (var t = type; t != null && !s_EngineBases.Contains(t); t = t.BaseType) chain.Insert(0, t);
             var fields = chain
                 .SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(f => !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
+                .Where(f => !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false)
                             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
                             && IsSerializable(f.FieldType))
                 .ToArray();

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEvent family: UnityAction delegates, UnityEventBase, UnityEvent and UnityEvent<T0>.
-// Keeps the runtime listeners (AddListener, RemoveListener, RemoveAllListeners) and calls them in order on
+// Keeps the runtime listeners (AddListener, RemoveAllListeners) and calls them in order on
 // Invoke. No persistent (inspector) calls: scenes are built in code. A listener's exception propagates out of
 // Invoke, as Unity's InvokableCall lets it; the caller (a message or coroutine) is where the stand-in logs it.
 using System;
@@ -35,10 +35,6 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_Calls.Remove(call);
-        }
 
         /// <summary>Calls every listener in the order added, on a copy of the list so that a listener may change it.</summary>
         public void Invoke()
@@ -62,10 +58,6 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_Calls.Remove(call);
-        }
 
         /// <summary>Calls every listener in the order added, on a copy of the list so that a listener may change it.</summary>
         public void Invoke(T0 arg0)

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public struct Matrix4x4
+    internal struct Matrix4x4
     {
         internal float m00, m01, m02, m03;
         internal float m10, m11, m12, m13;

@@ -141,7 +141,7 @@ namespace UnityEngine
         }
 
         /// <summary>The rotation that undoes this one.</summary>
-        public static Quaternion Inverse(Quaternion rotation)
+        internal static Quaternion Inverse(Quaternion rotation)
         {
             float n = rotation.x * rotation.x + rotation.y * rotation.y + rotation.z * rotation.z + rotation.w * rotation.w;
             if (n == 0f)

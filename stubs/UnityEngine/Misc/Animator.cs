@@ -34,11 +34,5 @@ namespace UnityEngine
         public void ResetTrigger(string name) { m_Bools[name] = false; }
 
         public void SetLayerWeight(int layerIndex, float weight) { m_LayerWeights[layerIndex] = weight; }
-
-        /// <summary>Host-side read (Unity has it): the last weight set; the base layer weighs 1, others 0 until set.</summary>
-        public float GetLayerWeight(int layerIndex)
-        {
-            return m_LayerWeights.TryGetValue(layerIndex, out var weight) ? weight : layerIndex == 0 ? 1f : 0f;
-        }
     }
 }
