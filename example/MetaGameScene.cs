@@ -141,8 +141,8 @@ namespace Example
             AddButton(endOfDemo.transform, "End Main Menu", "Main Menu", meta.GoToMainMenu);
 
             var readyScreen = Screen("Ready Screen", "Get Ready", root).AddComponent<ReadyScreen>();
-            var readyMessage = ReadyBox("Ready Message", "Small Ready", root);
-            var bossReadyMessage = ReadyBox("Boss Ready Message", "Ready", root);
+            var readyMessage = ReadyBox("Ready Message", "Ready?", root);
+            var bossReadyMessage = ReadyBox("Boss Ready Message", "Last Board Of The Section: Ready?", root);
 
             var left = Ui("Left Dialog Anchor", root).GetComponent<RectTransform>();
             var right = Ui("Right Dialog Anchor", root).GetComponent<RectTransform>();
@@ -295,11 +295,11 @@ namespace Example
             };
         }
 
-        static ReadyMessage ReadyBox(string name, string buttonName, Transform parent)
+        static ReadyMessage ReadyBox(string name, string title, Transform parent)
         {
-            var box = Screen(name, "Ready?", parent).AddComponent<ReadyMessage>();
+            var box = Screen(name, title, parent).AddComponent<ReadyMessage>();
             var text = Label(box.transform, "Ready Text", "");
-            return box.Set("_ReadyMessageText", text).Set("_OkButton", AddButton(box.transform, buttonName, "Ready!", null));
+            return box.Set("_ReadyMessageText", text).Set("_OkButton", AddButton(box.transform, "Ready", "Ready!", null));
         }
 
         static DialogBox DialogBox(string name, string title, Transform parent)

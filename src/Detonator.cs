@@ -86,7 +86,7 @@ public sealed class Detonator : PartBase {
 	}
 
 	/// <summary>
-	/// Here detonation counts as the win, and losing power first counts as a loss.
+	/// Detonation counts as a loss, and losing power first counts as a win.
 	/// </summary>
 	private IEnumerator WaitUntilDisarmedOrDetonatedCr(Action<WinLoseState> winLoseAction) {
 		while (!Powered) yield return null;
@@ -99,6 +99,6 @@ public sealed class Detonator : PartBase {
 
 			ret = Detonated || !Powered;
 		}
-		winLoseAction(Detonated ? WinLoseState.Win : WinLoseState.Lose);
+		winLoseAction(Detonated ? WinLoseState.Lose : WinLoseState.Win);
 	}
 }

@@ -262,7 +262,7 @@ public class LiveWire : MonoBehaviour
 			}
 			while (cL < targetLen && ind < newPts.Count - 1);
 			
-			if (ind < newPts.Count - 1)
+			if (cL >= targetLen)
 			{
 				float segDist = Vector3.Distance(newPts[ind - 1], newPts[ind]);
 				float ratio = (cL - targetLen) / segDist;

@@ -669,12 +669,11 @@ public class MainUI : MonoBehaviourSingleton<MainUI>
 	}
 	
 	/// <summary>
-	/// Both arguments are passed the same way: every message goes to the boss box and
-	/// isLastInSection is not read.
+	/// The last level of a section gets the boss box, every other level the ordinary one.
 	/// </summary>
 	public Coroutine ShowReadyMessage(string text, bool isLastInSection)
 	{
-		return _ReadyMessageBoss.ShowModal(text);
+		return (isLastInSection ? _ReadyMessageBoss : _ReadyMessage).ShowModal(text);
 	}
 
     /// <summary>

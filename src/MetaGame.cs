@@ -358,23 +358,23 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
     }
 
 
-    // Developer keys and the animated cutter cursor only run inside the editor.
-    if (Application.isEditor) {
-      // A start time of 0 means the cutter cursor is not shown; DisplayCuttersCursor sets it and
-      // StopDisplayCuttersCursor clears it.
-      if (_CuttersAnimStartTime > 0) {
-        float elapsedTime = Time.realtimeSinceStartup - _CuttersAnimStartTime;
+    // A start time of 0 means the cutter cursor is not shown; DisplayCuttersCursor sets it and
+    // StopDisplayCuttersCursor clears it.
+    if (_CuttersAnimStartTime > 0) {
+      float elapsedTime = Time.realtimeSinceStartup - _CuttersAnimStartTime;
 
-        if (_CuttersCursors.Length > 1) {
-          // Wraps the elapsed time into 0..1 so the frames loop. For example, 3 cycles per second
-          // with 4 frames gives 12 frames per second. Repeat never returns 1, so the index stays
-          // within bounds.
-          float animT = Mathf.Repeat(elapsedTime * _CuttersAnimSpeed, 1f);
-          Texture2D frame = _CuttersCursors[Mathf.FloorToInt(animT * _CuttersCursors.Length)];
-          Cursor.SetCursor(frame, _CuttersHotSpot, CursorMode.Auto);
-        }
+      if (_CuttersCursors.Length > 1) {
+        // Wraps the elapsed time into 0..1 so the frames loop. For example, 3 cycles per second
+        // with 4 frames gives 12 frames per second. Repeat never returns 1, so the index stays
+        // within bounds.
+        float animT = Mathf.Repeat(elapsedTime * _CuttersAnimSpeed, 1f);
+        Texture2D frame = _CuttersCursors[Mathf.FloorToInt(animT * _CuttersCursors.Length)];
+        Cursor.SetCursor(frame, _CuttersHotSpot, CursorMode.Auto);
       }
+    }
 
+    // Developer keys only run inside the editor.
+    if (Application.isEditor) {
       if (Input.GetKeyDown(KeyCode.F12)) {
         CaptureMode = !CaptureMode;
         if (CaptureMode) {
@@ -623,9 +623,6 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
       try {
         _CurrentLevelIndex = levelIndex;
         LevelInfo levelInfo = _Levels[_CurrentLevelIndex];
-        // Attempts are counted here and again in StartGameScript, so one played level adds two to
-        // TotalAttempts.
-        levelInfo.Stats.TotalAttempts++;
         AsyncOperation loadSceneAsync = LoadLevel(levelInfo);
         yield return loadSceneAsync;
 

@@ -42,7 +42,7 @@ public class OptionsScreen : MonoBehaviour
 	public void PopHelpText(OptionButton button)
 	{
 		int index = _HelpTextStack.IndexOf(button);
-		if (index == _HelpTextStack.Count - 1)
+		if (index >= 0 && index == _HelpTextStack.Count - 1)
 		{
 			_HelpTextStack.RemoveAt(index);
 			_HelpTextField.text = string.Empty;

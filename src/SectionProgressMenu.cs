@@ -48,7 +48,7 @@ public class SectionProgressMenu : MonoBehaviour
 
 		GetComponent<Animator>().SetBool("Visible", true);
 
-		for (int i = 0; i < currentSection; ++i)
+		for (int i = 0; i < currentSection && i < _Sections.Count; ++i)
 		{
 			_Sections[i].SetState(ProgressSection.State.Completed);
 		}

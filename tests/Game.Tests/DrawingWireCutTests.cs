@@ -40,12 +40,14 @@ namespace Game.Tests
             var board = new Board();
             var wire = LiveWire(board, "Wire", true);
             var whole = LiveWire(board, "Whole", false);
+            var near = LiveWire(board, "Near", true);
+            near.GetComponent<SegmentsBuilder>().WireParameters.InnerVisibleLength = 0.001f;
             board.Activate();
             Host.Step();
             var tubes = wire.GetComponent<SegmentsBuilder>();
             var live = wire.GetComponentsInChildren<LiveWire>().Single().gameObject;
 
-            // Hovering shows the cutters, animated in the editor; leaving restores the arrow.
+            // Hovering shows the cutters, animated; leaving restores the arrow.
             PointAt(wire);
             Host.SendMouse(live, "OnMouseEnter");
             Assert.Equal("Cutters 1", Cursor.current.name);
@@ -76,6 +78,13 @@ namespace Game.Tests
                 Assert.InRange(Vector3.Distance(cut, tip), 0.005f, 0.2f);
                 Assert.True(path.Min(p => Vector3.Distance(p, tip)) > 0.002f);
             }
+
+            // A cut in the first segment leaves a half of two points, still longer than its visible core.
+            path = near.GetComponent<SegmentsBuilder>().GeneratedTubeInnerPoints;
+            Host.MousePosition = Camera.main.WorldToScreenPoint(near.transform.TransformPoint((path[0] + path[1]) / 2));
+            Host.SendMouse(near.GetComponentsInChildren<LiveWire>().Single().gameObject, "OnMouseDown");
+            Assert.True(near.IsCut);
+            Assert.NotNull(near.transform.FindChild("OuterPart1"));
 
             PointAt(whole);
             var wholeLive = whole.GetComponentsInChildren<LiveWire>().Single();

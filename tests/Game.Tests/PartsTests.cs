@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using Example;
 using UnityEngine;
@@ -246,6 +247,8 @@ namespace Game.Tests
             int losses = 0;
             board.Circuit.LoseCallback += () => losses++;
             board.Activate();
+            var results = new List<WinLoseState>();
+            detonator.WaitUntilDisarmedOrDetonated(results.Add);
 
             foreach (var (p, t) in new[] { (true, false), (false, true) })
             {
@@ -255,9 +258,13 @@ namespace Game.Tests
                 Assert.False(detonator.Detonated);
                 Assert.Equal(Explosive.BoomState.Idle, explosive.State);
             }
+            // Losing power before a detonation wins; a detonation loses.
+            Assert.Equal(new[] { WinLoseState.Win }, results);
+            detonator.WaitUntilDisarmedOrDetonated(results.Add);
 
             power.SetState(true);
             Host.Run(0.5f);
+            Assert.Equal(new[] { WinLoseState.Win, WinLoseState.Lose }, results);
             Assert.True(detonator.Detonated);
             Assert.True(detonator.OutputState);
             Assert.Equal(Explosive.BoomState.Boom, explosive.State);

@@ -1,6 +1,7 @@
 using System.Linq;
 using Example;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -21,10 +22,12 @@ namespace Game.Tests
             Assert.False(Stats(Scenes.WiresIntro).Defused);
             Assert.Contains("== Board: WiresIntro (clock stopped) ==", screen);
             Assert.Contains("== Get Ready ==", screen);
+            Assert.Contains("== Ready? ==", screen);
             ShowsALineOf("ReadyMessages.txt", screen);
             Assert.False(Meta.PlayerCanInteract);
 
             screen = Do("click Ready");
+            Assert.Equal(1, Stats(Scenes.WiresIntro).TotalAttempts);
             Assert.Contains("== Tutorial ==\n  Sometimes you'll see boards with WIRES!", screen);
             Assert.True(Board.Heartbeats);
             Assert.True(Meta.PlayerCanInteract);
@@ -44,7 +47,9 @@ namespace Game.Tests
             Assert.Equal(PersistentLevelInfo.Access.Aced, Stats(Scenes.FirstBombWithAndGates).CurrentAccess);
             Assert.Equal(1, JsonUtility.FromJson<MetaGame.SaveLevelIndex>(PlayerPrefs.GetString("FurthestLevel")).Group);
 
-            Assert.Contains("== Board: ClockBomb2 (clock stopped) ==", Do("click Next"));
+            screen = Do("click Next");
+            Assert.Contains("== Board: ClockBomb2 (clock stopped) ==", screen);
+            Assert.Contains("== Last Board Of The Section: Ready? ==", screen);
             Do("click Ready");
             Do("click Clock Switch");
             Assert.Contains("== Section Complete ==", Do("wait 3"));
@@ -56,6 +61,10 @@ namespace Game.Tests
             Assert.Contains("[Progress Main Menu: Continue]", Do("click Next Section"));
             Assert.Contains("== The End ==", Do("click Continue"));
             Assert.True(Meta.GameFinished);
+
+            // A section index past the last shows every section completed, as one at the count does.
+            MainUI.Instance.SectionProgressAppear(Meta.Levels.Sections.Count + 1);
+            Assert.StartsWith("You've finished the game!", Find<Text>("Progress Title").text);
         }
 
         [Fact]

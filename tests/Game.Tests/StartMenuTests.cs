@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Example;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -43,6 +44,9 @@ namespace Game.Tests
         {
             Player.Start();
             Assert.Contains("[Music: on] [Timer Sounds: on] [Explosion Sounds: on] [Show Currents: on] [Long Timers: off]", Do("click Options"));
+            // A pointer that leaves a button it never entered leaves the empty help alone.
+            Find<OptionButton>("Timer Sounds").OnPointerExit(new PointerEventData());
+            Assert.Equal("", Find<Text>("Help Text").text);
 
             Do("click Music");
             Assert.False(Meta.BackgroundMusic);
