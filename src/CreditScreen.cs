@@ -50,8 +50,10 @@ public class CreditScreen : MonoBehaviour
 
         GetComponent<Animator>().SetBool("Visible", true);
 
-        // Calling Show twice starts a second coroutine and only the newest is kept for Hide to
-        // stop.
+        // A second Show restarts the scroll rather than running two at once.
+        if (_ScrollRoutine != null) {
+            StopCoroutine(_ScrollRoutine);
+        }
         _ScrollRoutine = StartCoroutine(AutoScroll());
     }
 

@@ -175,7 +175,7 @@ public sealed class DetonationBox : PartBase {
 						_State = State.Detonated;
 					}
 					else {
-						if(!MonoBehaviourSingleton<MetaGame>.Instance.CaptureMode && MonoBehaviourSingleton<MetaGame>.Instance.TimerFX) {
+						if(MonoBehaviourSingleton<MetaGame>.Instance == null || (!MonoBehaviourSingleton<MetaGame>.Instance.CaptureMode && MonoBehaviourSingleton<MetaGame>.Instance.TimerFX)) {
 							_AudioSource.PlayOneShot (_Beep);
 						}
 						// Adding the delay instead of resetting it keeps the leftover time, so

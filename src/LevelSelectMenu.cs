@@ -17,6 +17,7 @@ public class LevelSelectMenu : MonoBehaviour
     private int _CurrentPage;
     private int _MaxCountPerPage;
     private int _PageCount;
+    private Coroutine _CreateLevelButtonsRoutine;
 
     // Use this for initialization
     void Start()
@@ -78,6 +79,10 @@ public class LevelSelectMenu : MonoBehaviour
 
     public void ClearLevelButtons()
     {
+        // Stops a creation still under way, so it adds no buttons to the cleared grid.
+        if (_CreateLevelButtonsRoutine != null) {
+            StopCoroutine(_CreateLevelButtonsRoutine);
+        }
         // Destroy is deferred, so iterating forward over the children removes each one.
         for(int i = 0; i < _Grid.transform.childCount; ++i) {
             Transform child = _Grid.transform.GetChild(i);
@@ -87,7 +92,7 @@ public class LevelSelectMenu : MonoBehaviour
 
     public void CreateLevelButtons()
     {
-        StartCoroutine(CreateLevelButtonsCr());
+        _CreateLevelButtonsRoutine = StartCoroutine(CreateLevelButtonsCr());
 
         // Runs before the coroutine finishes creating buttons; page state is already set.
         UpdatePageButtons();

@@ -361,7 +361,7 @@ public class Levels
 
         public override int GetHashCode()
         {
-            return Levels.GetHashCode() ^ Section.GetHashCode() ^ Group.GetHashCode() ^ Level.GetHashCode();
+            return (Levels == null ? 0 : Levels.GetHashCode()) ^ Section.GetHashCode() ^ Group.GetHashCode() ^ Level.GetHashCode();
         }
 
         public static bool operator ==(Iterator x, Iterator y)

@@ -17,6 +17,7 @@ public class ReadyMessage : MonoBehaviour
 	
 	public void Hide()
 	{
+		_OkButton.onClick.RemoveAllListeners();
 		GetComponent<Animator>().SetBool("Visible", false);
 	}
 
@@ -26,8 +27,7 @@ public class ReadyMessage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each call adds another listener to the OK button that is never removed; earlier closures
-	/// only set their own finished flag.
+	/// Each call adds its own listener to the OK button; Hide removes it once OK is clicked.
 	/// </summary>
 	public System.Collections.IEnumerator ShowModalCr(string message)
 	{
