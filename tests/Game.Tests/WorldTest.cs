@@ -25,6 +25,7 @@ namespace Game.Tests
 
         public virtual void Dispose()
         {
+            if (Directory.Exists(PrefsFolder)) Directory.Delete(PrefsFolder, true);
             Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions.Select(e => e.ToString())));
         }
     }
