@@ -23,7 +23,7 @@ public class ANDGatesIntro : GameScriptBehaviour
     {
         // Traces stay hidden during the explanation unless the player's setting already shows
         // currents.
-        if (!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrents)
+        if (!MetaGame.Instance.ShowCurrents)
         {
             Traces.ForEach(t => t.ShowCurrent = false);
         }
@@ -37,7 +37,7 @@ public class ANDGatesIntro : GameScriptBehaviour
 
         // Currents are shown only for the hands-on step, then hidden again once the buzzer has
         // sounded.
-        if (!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrents)
+        if (!MetaGame.Instance.ShowCurrents)
         {
             Traces.ForEach(t => t.ShowCurrent = true);
         }
@@ -52,7 +52,7 @@ public class ANDGatesIntro : GameScriptBehaviour
         // Two seconds for the player to see the result before currents are hidden.
         yield return new WaitForSeconds(2f);
 
-        if (!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrents)
+        if (!MetaGame.Instance.ShowCurrents)
         {
             Traces.ForEach(t => t.ShowCurrent = false);
         }

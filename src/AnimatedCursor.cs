@@ -13,7 +13,7 @@ public class AnimatedCursor : MonoBehaviour {
 
     void OnMouseEnter()
     {
-        if (MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract)
+        if (MetaGame.Instance.PlayerCanInteract)
         {
             if (_Cursors.Length > 0)
             {
@@ -38,7 +38,7 @@ public class AnimatedCursor : MonoBehaviour {
 
     void OnMouseExit()
     {
-        if (MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract)
+        if (MetaGame.Instance.PlayerCanInteract)
         {
             _AnimStartTime = 0f;
             Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
@@ -52,7 +52,7 @@ public class AnimatedCursor : MonoBehaviour {
 
     void Update () 
     {
-        if (MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract && _AnimStartTime > 0f)
+        if (MetaGame.Instance.PlayerCanInteract && _AnimStartTime > 0f)
         {
             float elapsed = Time.realtimeSinceStartup - _AnimStartTime;
             // One full cycle takes 1/_AnimSpeed seconds; at 3 and 4 frames each frame shows for

@@ -88,8 +88,8 @@ public sealed class DetonationBox : PartBase {
 		base.Start();
 
 		if (Application.isPlaying) {
-			if (MonoBehaviourSingleton<MetaGame>.Instance != null
-				&& MonoBehaviourSingleton<MetaGame>.Instance.LongTimers) {
+			if (MetaGame.Instance != null
+				&& MetaGame.Instance.LongTimers) {
 				// The long-timers setting multiplies the duration by five, so 60 s becomes 300 s.
 				_Duration *= 5;
 			}
@@ -175,7 +175,7 @@ public sealed class DetonationBox : PartBase {
 						_State = State.Detonated;
 					}
 					else {
-						if(MonoBehaviourSingleton<MetaGame>.Instance == null || (!MonoBehaviourSingleton<MetaGame>.Instance.CaptureMode && MonoBehaviourSingleton<MetaGame>.Instance.TimerFX)) {
+						if(MetaGame.Instance == null || (!MetaGame.Instance.CaptureMode && MetaGame.Instance.TimerFX)) {
 							_AudioSource.PlayOneShot (_Beep);
 						}
 						// Adding the delay instead of resetting it keeps the leftover time, so

@@ -30,7 +30,7 @@ public class DialogBox : MonoBehaviour
         // object.
         gameObject.SetActive(true);
 
-        MonoBehaviourSingleton<MainUI>.Instance.SetRectTransformToLocation(GetComponent<RectTransform>(), loc);
+        MainUI.Instance.SetRectTransformToLocation(GetComponent<RectTransform>(), loc);
 
         return StartCoroutine(SayCr(text, canSkip: canSkip, duration: duration, closeMessage: closeMessage));
     }

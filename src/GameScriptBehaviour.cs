@@ -39,28 +39,28 @@ public abstract class GameScriptBehaviour : MonoBehaviour, IGameScript
     {
         if (DisplayReadyScreen)
         {
-            MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract = false;
-            MonoBehaviourSingleton<MainUI>.Instance.ShowReadyScreen();
+            MetaGame.Instance.PlayerCanInteract = false;
+            MainUI.Instance.ShowReadyScreen();
 
             yield return new WaitForSeconds(0.25f);
-            yield return MonoBehaviourSingleton<MainUI>.Instance.CurrentBackgroundDisappear();
+            yield return MainUI.Instance.CurrentBackgroundDisappear();
 
             // An empty or null message falls back to the game's generic ready text.
             if (message == null || message.Length == 0)
             {
-                message = MonoBehaviourSingleton<MetaGame>.Instance.GetGenericReadyMessage();
+                message = MetaGame.Instance.GetGenericReadyMessage();
             }
-            yield return MonoBehaviourSingleton<MainUI>.Instance.ShowReadyMessage(message, isLastInSection);
+            yield return MainUI.Instance.ShowReadyMessage(message, isLastInSection);
 
-            MonoBehaviourSingleton<MainUI>.Instance.HideReadyScreen();
-            MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract = true;
+            MainUI.Instance.HideReadyScreen();
+            MetaGame.Instance.PlayerCanInteract = true;
         }
         else
         {
             // Without a ready screen, input is enabled before the background finishes
             // disappearing.
-            MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract = true;
-            yield return MonoBehaviourSingleton<MainUI>.Instance.CurrentBackgroundDisappear();
+            MetaGame.Instance.PlayerCanInteract = true;
+            yield return MainUI.Instance.CurrentBackgroundDisappear();
         }
     }
 
@@ -80,49 +80,49 @@ public abstract class GameScriptBehaviour : MonoBehaviour, IGameScript
         {
             if (DisplayWinScreen)
             {
-                MonoBehaviourSingleton<MetaGame>.Instance.SwitchToWinMusic();
+                MetaGame.Instance.SwitchToWinMusic();
                 yield return new WaitForSeconds(1f);
-                MonoBehaviourSingleton<MainUI>.Instance.LevelMenuDisappear();
+                MainUI.Instance.LevelMenuDisappear();
                 string message = VictoryMessage;
                 if (message == null || message.Length == 0)
                 {
-                    message = MonoBehaviourSingleton<MetaGame>.Instance.GetGenericVictoryMessage();
+                    message = MetaGame.Instance.GetGenericVictoryMessage();
                 }
                 if (isLastInSection)
                 {
-                    MonoBehaviourSingleton<MainUI>.Instance.ShowWinSection(message);
+                    MainUI.Instance.ShowWinSection(message);
                 }
                 else
                 {
-                    MonoBehaviourSingleton<MainUI>.Instance.ShowWinScreen(message);
+                    MainUI.Instance.ShowWinScreen(message);
                 }
             }
             else
             {
-                MonoBehaviourSingleton<MetaGame>.Instance.PlayNextLevel();
+                MetaGame.Instance.PlayNextLevel();
             }
         }
         else
         {
-            MonoBehaviourSingleton<MetaGame>.Instance.SwitchToLossMusic();
-            MonoBehaviourSingleton<MainUI>.Instance.LevelMenuDisappear();
+            MetaGame.Instance.SwitchToLossMusic();
+            MainUI.Instance.LevelMenuDisappear();
             string message = DefeatMessage;
             if (message == null || message.Length == 0)
             {
-                message = MonoBehaviourSingleton<MetaGame>.Instance.GetGenericDeathMessage();
+                message = MetaGame.Instance.GetGenericDeathMessage();
             }
-            MonoBehaviourSingleton<MainUI>.Instance.ShowLoseScreen(message);
+            MainUI.Instance.ShowLoseScreen(message);
 
             yield return new WaitForSeconds(1.5f);
 
             // After a loss, current traces are shown if they were off, so the player can see the
             // flow.
-            if (!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrents)
+            if (!MetaGame.Instance.ShowCurrents)
             {
                 FindObjectsOfType<Trace>().ForEach(t => t.ShowCurrent = true);
             }
 
-            MonoBehaviourSingleton<MainUI>.Instance.FadeOutLostScreen();
+            MainUI.Instance.FadeOutLostScreen();
         }
     }
 }

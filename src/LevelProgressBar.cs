@@ -21,7 +21,7 @@ public class LevelProgressBar : MonoBehaviour
     void Update()
     {
         // Rebuilds the bar only when the current level changes.
-        if (_currentLevel != MonoBehaviourSingleton<MetaGame>.Instance.CurrentLevel) {
+        if (_currentLevel != MetaGame.Instance.CurrentLevel) {
             // Destroy all the progress bars but the background
             for(int i = transform.childCount - 1; i >= 0; --i) {
                 Transform child = transform.GetChild(i);
@@ -33,8 +33,8 @@ public class LevelProgressBar : MonoBehaviour
                 }
             }
 
-            _currentLevel = MonoBehaviourSingleton<MetaGame>.Instance.CurrentLevel;
-            LevelInfo[] sectionLevels = MonoBehaviourSingleton<MetaGame>.Instance.CurrentSection.Groups.SelectMany(g => g.Levels).ToArray();
+            _currentLevel = MetaGame.Instance.CurrentLevel;
+            LevelInfo[] sectionLevels = MetaGame.Instance.CurrentSection.Groups.SelectMany(g => g.Levels).ToArray();
             // IndexOf gives -1 when the level is not in this section, leaving every segment
             // coloured unplayed.
             int currentLevelIndex = System.Array.IndexOf(sectionLevels, _currentLevel);

@@ -44,7 +44,7 @@ public class LevelSelectImage : MonoBehaviour, IPointerEnterHandler, IPointerExi
                 default:
                     break;
             }
-            if (_LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+            if (_LevelIndex == MetaGame.Instance.NextLevelIndex)
             {
                 solveStateInt = 1;
             }
@@ -67,9 +67,9 @@ public class LevelSelectImage : MonoBehaviour, IPointerEnterHandler, IPointerExi
         _HighlightImageAnimator.SetBool("Visible", true);
 
         // Enter and exit use the same test so a shown button cursor is always turned off again.
-        if (Level.Stats.Defused || LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+        if (Level.Stats.Defused || LevelIndex == MetaGame.Instance.NextLevelIndex)
         {
-            MonoBehaviourSingleton<MetaGame>.Instance.DisplayButtonCursor();
+            MetaGame.Instance.DisplayButtonCursor();
         }
     }
 
@@ -77,17 +77,17 @@ public class LevelSelectImage : MonoBehaviour, IPointerEnterHandler, IPointerExi
     {
         _HighlightImageAnimator.SetBool("Visible", false);
 
-        if (Level.Stats.Defused || LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+        if (Level.Stats.Defused || LevelIndex == MetaGame.Instance.NextLevelIndex)
         {
-            MonoBehaviourSingleton<MetaGame>.Instance.StopDisplayButtonCursor();
+            MetaGame.Instance.StopDisplayButtonCursor();
         }
     }
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (Level.Stats.Defused || LevelIndex == MonoBehaviourSingleton<MetaGame>.Instance.NextLevelIndex)
+        if (Level.Stats.Defused || LevelIndex == MetaGame.Instance.NextLevelIndex)
         {
-            MonoBehaviourSingleton<MetaGame>.Instance.PlayLevel(_LevelIndex);
+            MetaGame.Instance.PlayLevel(_LevelIndex);
         }
     }
 

@@ -39,7 +39,7 @@ public class LevelSelectMenu : MonoBehaviour
 
         _MaxCountPerPage = cellsPerRow * rowsPerPage;
         // Rounded-up division, e.g. 13 levels at 12 per page gives 2 pages.
-        _PageCount = (MonoBehaviourSingleton<MetaGame>.Instance.Levels.TotalLevelCount() + _MaxCountPerPage - 1) / _MaxCountPerPage;
+        _PageCount = (MetaGame.Instance.Levels.TotalLevelCount() + _MaxCountPerPage - 1) / _MaxCountPerPage;
         _CurrentPage = 0;
 
         ClearLevelButtons();
@@ -100,7 +100,7 @@ public class LevelSelectMenu : MonoBehaviour
 
     IEnumerator CreateLevelButtonsCr()
     {
-        Levels.Iterator it = MonoBehaviourSingleton<MetaGame>.Instance.Levels.GetIterator();
+        Levels.Iterator it = MetaGame.Instance.Levels.GetIterator();
 
         while (it.MoveNext()) {
             // Buttons appear one every 0.02 seconds rather than all in one frame.

@@ -326,7 +326,7 @@ public class LiveWire : MonoBehaviour
 	{
 		Wire wire = transform.GetComponentInParent<Wire>();
 
-		if (MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract
+		if (MetaGame.Instance.PlayerCanInteract
 			&& !wire.IsCut
 			&& wire.Cut()
 			&& CutWire(wire, StartIndex, EndIndex))
@@ -339,18 +339,18 @@ public class LiveWire : MonoBehaviour
 	
 	void OnMouseEnter()
 	{
-		if (MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract)
+		if (MetaGame.Instance.PlayerCanInteract)
 		{
-			MonoBehaviourSingleton<MetaGame>.Instance.DisplayCuttersCursor();
+			MetaGame.Instance.DisplayCuttersCursor();
 			_MouseEnter = true;
 		}
 	}
 	
 	void OnMouseExit()
 	{
-		if (MonoBehaviourSingleton<MetaGame>.Instance.PlayerCanInteract)
+		if (MetaGame.Instance.PlayerCanInteract)
 		{
-			MonoBehaviourSingleton<MetaGame>.Instance.StopDisplayCuttersCursor();
+			MetaGame.Instance.StopDisplayCuttersCursor();
 			_MouseEnter = false;
 		}
 	}
@@ -361,7 +361,7 @@ public class LiveWire : MonoBehaviour
 		// gone during shutdown.
 		if (_MouseEnter)
 		{
-			MetaGame metaGame = MonoBehaviourSingleton<MetaGame>.Instance;
+			MetaGame metaGame = MetaGame.Instance;
 			if (metaGame != null)
 			{
 				metaGame.StopDisplayCuttersCursor();

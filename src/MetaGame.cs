@@ -665,7 +665,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
     yield return new WaitForSeconds(0.25f);
     
     yield return _CurrentLevelScript.RunReadyScript(_CurrentLevelIndex.IsLastInSection);
-    _MainUI.LevelMenuAppear(MonoBehaviourSingleton<MetaGame>.Instance.CurrentLevelScript.DisplayFastForward);
+    _MainUI.LevelMenuAppear(MetaGame.Instance.CurrentLevelScript.DisplayFastForward);
     
     // Keeps the previous track running only when moving between levels; coming from the main menu
     // always switches, so menu music never carries into a level.

@@ -55,11 +55,11 @@ public class OptionsScreen : MonoBehaviour
 	/// </summary>
 	public void Show()
 	{
-		_BackgroundMusicToggle.isOn = MonoBehaviourSingleton<MetaGame>.Instance.BackgroundMusic;
-		_TimerFXToggle.isOn = MonoBehaviourSingleton<MetaGame>.Instance.TimerFX;
-		_ExplosionFXToggle.isOn = MonoBehaviourSingleton<MetaGame>.Instance.ExplosionFX;
-		_ShowCurrentsToggle.isOn = MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrents;
-		_LongTimersToggle.isOn = MonoBehaviourSingleton<MetaGame>.Instance.LongTimers;
+		_BackgroundMusicToggle.isOn = MetaGame.Instance.BackgroundMusic;
+		_TimerFXToggle.isOn = MetaGame.Instance.TimerFX;
+		_ExplosionFXToggle.isOn = MetaGame.Instance.ExplosionFX;
+		_ShowCurrentsToggle.isOn = MetaGame.Instance.ShowCurrents;
+		_LongTimersToggle.isOn = MetaGame.Instance.LongTimers;
 
 		GetComponent<Animator>().SetBool("Visible", true);
 	}

@@ -91,7 +91,7 @@ public class ProgressSection : MonoBehaviour
 					_StartButtonText.text = "Start Section";
 					// Listeners are added without removing earlier ones, so each extra call to
 					// SetState(Current) adds one more PlayCurrentLevel call per click.
-					_StartButton.onClick.AddListener(() => { MonoBehaviourSingleton<MetaGame>.Instance.PlayCurrentLevel(); });
+					_StartButton.onClick.AddListener(() => { MetaGame.Instance.PlayCurrentLevel(); });
 				}
 				else if (_Section.DefusedLevelCount == _Section.LevelCount)
 				{
@@ -101,7 +101,7 @@ public class ProgressSection : MonoBehaviour
 				{
 					_StartButton.gameObject.SetActive(true);
 					_StartButtonText.text = "Continue Section (" + level + ")";
-					_StartButton.onClick.AddListener(() => { MonoBehaviourSingleton<MetaGame>.Instance.PlayCurrentLevel(); });
+					_StartButton.onClick.AddListener(() => { MetaGame.Instance.PlayCurrentLevel(); });
 				}
 			}
 			else

@@ -71,7 +71,7 @@ public class SectionProgressMenu : MonoBehaviour
 		_MainMenuButton.onClick.RemoveAllListeners();
 		_MainMenuButton.onClick.AddListener( () =>
 		{
-			MonoBehaviourSingleton<MetaGame>.Instance.GoToMainMenu();
+			MetaGame.Instance.GoToMainMenu();
 		});
 
 		GetComponent<AudioSource>().PlayOneShot(_ShowAudioClip);
@@ -93,7 +93,7 @@ public class SectionProgressMenu : MonoBehaviour
 		_MainMenuButton.onClick.RemoveAllListeners();
 		_MainMenuButton.onClick.AddListener( () =>
 		{
-			MonoBehaviourSingleton<MetaGame>.Instance.DisplayEndOfDemo();
+			MetaGame.Instance.DisplayEndOfDemo();
 		});
 	}
 
@@ -113,7 +113,7 @@ public class SectionProgressMenu : MonoBehaviour
 	public void CreateLevelButtons()
 	{
 		_Sections = new System.Collections.Generic.List<ProgressSection>();
-		foreach (LevelsSection section in MonoBehaviourSingleton<MetaGame>.Instance.Levels.Sections)
+		foreach (LevelsSection section in MetaGame.Instance.Levels.Sections)
 		{
 			ProgressSection progress = Instantiate(_SectionPrefab, Vector3.zero, Quaternion.identity,  _SectionsRoot) as ProgressSection;
 

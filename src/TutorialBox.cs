@@ -39,7 +39,7 @@ public class TutorialBox : MonoBehaviour
 	/// </summary>
 	public System.Collections.IEnumerator ShowModalCr(RectTransform marker, string text, string okText, System.Func<bool> skipCondition, System.Action okAction, System.Nullable<Color> colorOverride)
 	{
-		if (!MonoBehaviourSingleton<MetaGame>.Instance.CaptureMode)
+		if (!MetaGame.Instance.CaptureMode)
 		{
 			transform.position = marker.position;
 			_TextField.text = text;

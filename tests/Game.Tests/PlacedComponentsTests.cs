@@ -180,7 +180,7 @@ namespace Game.Tests
         public void LevelSelectMenuLaysTheTilesOutAFewFramesApartAndTurnsItsPagesWithinBounds()
         {
             Example.Player.Start();
-            var levels = MonoBehaviourSingleton<MetaGame>.Instance.Levels.AllLevels().Select(l => l.SceneName).ToArray();
+            var levels = MetaGame.Instance.Levels.AllLevels().Select(l => l.SceneName).ToArray();
 
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
