@@ -17,8 +17,8 @@ public class DirectLinkBase : CircuitElement {
 		get
 		{
 			// The input transform is the output connector of whichever element feeds this link.
-			var c = CircuitryEditorUtils.FindOutgoing(new OutConnection(this, 0));
-			return new Transform[] { c.Target.OutputConnectors[c.ConnectorIndex] };
+			var source = CircuitryEditorUtils.FindOutgoing(new OutConnection(this, 0));
+			return new Transform[] { source.Target.OutputConnectors[source.ConnectorIndex] };
 		}
 	}
 

@@ -96,14 +96,14 @@ public class IntroToDetonatorBox : GameScriptBehaviour
             case DetonationBox.State.Off:
             case DetonationBox.State.Disarmed:
                 ret = WinLoseState.Win;
-                goto end_sash;
+                goto end_wait;
             case DetonationBox.State.Detonated:
                 ret = WinLoseState.Lose;
-                goto end_sash;
+                goto end_wait;
             }
             yield return null;
         }
-        end_sash:
+        end_wait:
 
        	if (ret == WinLoseState.Win) {
        		// With earlier deaths the player is reminded about the detonate pin instead of being

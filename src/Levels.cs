@@ -117,10 +117,10 @@ public class Levels
     {
         var statsJson = PlayerPrefs.GetString(_levelStatsKey, string.Empty);
         // An empty or unparsable string leaves all stats at their defaults.
-        var all = JsonUtility.FromJson<FlatLevelStats>(statsJson);
-        if (all != null)
+        var flatStats = JsonUtility.FromJson<FlatLevelStats>(statsJson);
+        if (flatStats != null)
         {
-            InsertFlatLevelStats(all);
+            InsertFlatLevelStats(flatStats);
         }
     }
     public void SavePersistentData()
@@ -392,8 +392,8 @@ public class Levels
                 else
                 {
                     var sectionInfo = Levels.Sections[Section];
-                    var nextGroup = sectionInfo.Groups[Group];
-                    if (Level < (nextGroup.Levels.Count - 1))
+                    var groupInfo = sectionInfo.Groups[Group];
+                    if (Level < (groupInfo.Levels.Count - 1))
                     {
                         Level++;
                         ret = true;

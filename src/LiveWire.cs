@@ -55,10 +55,10 @@ public class LiveWire : MonoBehaviour
 			oFuncLine.GeneratedTubeInnerPoints :
 				oFuncLine.GeneratedTubeOuterPoints;
 		
-		Ray lMouseRayInMeshCoords = Camera.main.ScreenPointToRay(Input.mousePosition);
+		Ray lMouseRay = Camera.main.ScreenPointToRay(Input.mousePosition);
 		
 		float lShortestDistanceToMouse = float.MaxValue;
-		Vector3 lCutPointInTubeSpace = Vector3.zero;
+		Vector3 lCutPointInWorldSpace = Vector3.zero;
 		int lCloserMeshBookmarkIndex = 0;
 		
 		float lWireDiameter = oFuncLine.WireParameters.Diameter;
@@ -66,22 +66,22 @@ public class LiveWire : MonoBehaviour
 		
 		for (int i = 0; i < lInitialVertices.Length - 1; ++i) 
 		{
-			Vector3 lLocalPtA = wire.transform.TransformPoint(lInitialVertices[i]);
-			Vector3 lLocalPtB = wire.transform.TransformPoint(lInitialVertices[i + 1]);
+			Vector3 lWorldPtA = wire.transform.TransformPoint(lInitialVertices[i]);
+			Vector3 lWorldPtB = wire.transform.TransformPoint(lInitialVertices[i + 1]);
 			
-			Vector3 lDelta = lLocalPtB - lLocalPtA;
+			Vector3 lDelta = lWorldPtB - lWorldPtA;
 			float lDeltaMag = lDelta.magnitude;
 			// Coincident consecutive points give zero length, and this division makes NaN.
 			lDelta = lDelta / lDeltaMag;
-			Vector3 lPlaneUp = Vector3.Cross(lDelta, lMouseRayInMeshCoords.direction);
+			Vector3 lPlaneUp = Vector3.Cross(lDelta, lMouseRay.direction);
 			
 			// Check intersection between mouse ray and plane defined by mouse ray and segment direction
-			Plane lYZWirePlane = new Plane(lMouseRayInMeshCoords.origin,
-			                               lMouseRayInMeshCoords.origin + lMouseRayInMeshCoords.direction,
-			                               lMouseRayInMeshCoords.origin + lPlaneUp);
+			Plane lYZWirePlane = new Plane(lMouseRay.origin,
+			                               lMouseRay.origin + lMouseRay.direction,
+			                               lMouseRay.origin + lPlaneUp);
 			
 			// Define the line we're intersecting against, including tube caps
-			Ray lLineSegment = new Ray(lLocalPtA - lHalfWireDiameter * lDelta, lDelta);
+			Ray lLineSegment = new Ray(lWorldPtA - lHalfWireDiameter * lDelta, lDelta);
 			
 			float lBulgeCapScaledDist;
 			// Accepts hits within the segment length plus one diameter, a half-diameter cap at
@@ -91,11 +91,11 @@ public class LiveWire : MonoBehaviour
 				Vector3 lHitLocation;
 				if (lBulgeCapScaledDist <= lHalfWireDiameter) 
 				{
-					lHitLocation = lLocalPtA;
+					lHitLocation = lWorldPtA;
 				}
 				else if (lBulgeCapScaledDist >= lDeltaMag + lHalfWireDiameter) 
 				{
-					lHitLocation =  lLocalPtB;
+					lHitLocation =  lWorldPtB;
 				}
 				else 
 				{
@@ -104,11 +104,11 @@ public class LiveWire : MonoBehaviour
 				
 				// Sine of the angle between the mouse ray and the hit direction, used as an
 				// angular distance so hits at different depths compare fairly.
-				float lDistanceToMouse = Vector3.Cross(lMouseRayInMeshCoords.direction, Vector3.Normalize(lHitLocation - lMouseRayInMeshCoords.origin)).magnitude;
+				float lDistanceToMouse = Vector3.Cross(lMouseRay.direction, Vector3.Normalize(lHitLocation - lMouseRay.origin)).magnitude;
 				if (lDistanceToMouse < lShortestDistanceToMouse) 
 				{
 					lShortestDistanceToMouse = lDistanceToMouse;
-					lCutPointInTubeSpace = lHitLocation;
+					lCutPointInWorldSpace = lHitLocation;
 					lCloserMeshBookmarkIndex = i;
 				}
 			}
@@ -134,7 +134,7 @@ public class LiveWire : MonoBehaviour
 				{
 					lInnerMeshTransform.gameObject.SetActive(false);
 				}
-				Vector3 lCutPt = wire.transform.InverseTransformPoint(lCutPointInTubeSpace);
+				Vector3 lCutPt = wire.transform.InverseTransformPoint(lCutPointInWorldSpace);
 				// Random sign picks which way the cut ends curl.
 				int curveWayFlipMultiplier = Random.value > 0.5f ? -1 : 1;
 				Vector3 lTwistAxis = curveWayFlipMultiplier * Camera.main.transform.forward;

@@ -58,8 +58,8 @@ public class NinePatch : MonoBehaviour
         }
 
         // Texture border, as a fraction of the texture, trimmed from each side of the UV range.
-        float right = Mathf.Clamp01(_textureBorder.x);
-        float bottom = Mathf.Clamp01(_textureBorder.y);
+        float texBorderX = Mathf.Clamp01(_textureBorder.x);
+        float texBorderY = Mathf.Clamp01(_textureBorder.y);
 
         float halfWidth = 0.5f;
         float halfHeight = 0.5f;
@@ -79,17 +79,17 @@ public class NinePatch : MonoBehaviour
         float texRight = 1.0f;
         float texTop = 1.0f;
 
-        float xTexMin = texLeft + right;
-        float yTexMin = texBottom + bottom;
-        float xTexMax = texRight - right;
-        float yTexMax = texTop - bottom;
+        float xTexMin = texLeft + texBorderX;
+        float yTexMin = texBottom + texBorderY;
+        float xTexMax = texRight - texBorderX;
+        float yTexMax = texTop - texBorderY;
 
         
         Mesh mesh = null;
 
         // Corners and edges are built only when every border is above zero; otherwise the centre
         // alone, or no mesh, is produced.
-        bool drawScaled = u > 0.0f && v > 0.0f && right > 0.0f && bottom > 0.0f;
+        bool drawScaled = u > 0.0f && v > 0.0f && texBorderX > 0.0f && texBorderY > 0.0f;
 
         if (_FillCenter || drawScaled) {
             // Nine quads at four vertices each: 4 for the centre plus 32 for eight border quads,

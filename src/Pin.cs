@@ -44,11 +44,11 @@ public sealed class Pin : CircuitElement {
   /// </summary>
   public override void ProcessInputState( InputState aInputState ) {
     CurrentState = aInputState.State;
-    foreach( var input in _Outgoings ) {
-      if( input.Target != null )
-        input.Target.ProcessInputState( new InputState {
+    foreach( var outgoing in _Outgoings ) {
+      if( outgoing.Target != null )
+        outgoing.Target.ProcessInputState( new InputState {
           Input = this,
-          ConnectorIndex = input.ConnectorIndex,
+          ConnectorIndex = outgoing.ConnectorIndex,
           State = aInputState.State
         } );
     }

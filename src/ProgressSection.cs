@@ -73,8 +73,8 @@ public class ProgressSection : MonoBehaviour
 		Animator animator = GetComponent<Animator>();
 		animator.SetInteger("State", (int)newState);
 
-		string level = _Section.DefusedLevelCount + "/" + _Section.LevelCount;
-		_PercentComplete.text = level;
+		string progressText = _Section.DefusedLevelCount + "/" + _Section.LevelCount;
+		_PercentComplete.text = progressText;
 
 		switch (newState)
 		{
@@ -100,7 +100,7 @@ public class ProgressSection : MonoBehaviour
 				else
 				{
 					_StartButton.gameObject.SetActive(true);
-					_StartButtonText.text = "Continue Section (" + level + ")";
+					_StartButtonText.text = "Continue Section (" + progressText + ")";
 					_StartButton.onClick.AddListener(() => { MetaGame.Instance.PlayCurrentLevel(); });
 				}
 			}

@@ -51,12 +51,12 @@ public sealed class RotarySwitchOut : CircuitElement {
   /// false.
   /// </summary>
   public override void ProcessInputState( InputState aInputState ) {
-    for( int inputIndex = 0; inputIndex < _Outgoings.Length; inputIndex++ ) {
-      if( _Outgoings[inputIndex].Target != null )
-        _Outgoings[inputIndex].Target.ProcessInputState( new InputState {
+    for( int outputIndex = 0; outputIndex < _Outgoings.Length; outputIndex++ ) {
+      if( _Outgoings[outputIndex].Target != null )
+        _Outgoings[outputIndex].Target.ProcessInputState( new InputState {
           Input = this,
-          ConnectorIndex = _Outgoings[inputIndex].ConnectorIndex,
-          State = inputIndex == _SelectedOutput && aInputState.State
+          ConnectorIndex = _Outgoings[outputIndex].ConnectorIndex,
+          State = outputIndex == _SelectedOutput && aInputState.State
         } );
     }
   }
@@ -76,9 +76,9 @@ public sealed class RotarySwitchOut : CircuitElement {
   /// <summary>
   /// Despite the name, picks the output index.
   /// </summary>
-  public void SelectInput( int inputIndex ) {
-    if( _SelectedOutput != inputIndex ) {
-      _SelectedOutput = inputIndex;
+  public void SelectInput( int outputIndex ) {
+    if( _SelectedOutput != outputIndex ) {
+      _SelectedOutput = outputIndex;
       foreach( var child in _StateMeshes )
         child.SetActive(false);
       _StateMeshes[_SelectedOutput].SetActive(true);

@@ -108,17 +108,17 @@ public sealed class Timer : PartBase {
   bool _LastPowerState;
   bool _LastClockState;
 
-  private int _TimeLeftBackingField;
+  private int _TimeLeft;
   public int TimeLeft {
-    get { return _TimeLeftBackingField; }
+    get { return _TimeLeft; }
     private set {
-      _TimeLeftBackingField = value;
+      _TimeLeft = value;
       if( _TimerText != null )
         if( _ShortDisplay ) {
           // Short form is plain seconds, e.g. 95 shows "95"; long form shows "01:35".
-          _TimerText.text = _TimeLeftBackingField.ToString("D2");
+          _TimerText.text = _TimeLeft.ToString("D2");
         } else {
-          var time = TimeSpan.FromSeconds(_TimeLeftBackingField);
+          var time = TimeSpan.FromSeconds(_TimeLeft);
           _TimerText.text = time.Minutes.ToString("D2") + ":" + time.Seconds.ToString("D2");
         }
     }

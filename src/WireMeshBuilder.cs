@@ -12,15 +12,15 @@ public static class WireMeshBuilder
     /// </summary>
     private static Vector3 CalculateBezierPoint(float t, Vector3 aP0, Vector3 aP1, Vector3 aP2, Vector3 aP3)
     {
-        float tu = 1.0f - t;
+        float u = 1.0f - t;
         float tt = t * t;
-        float uu = tu * tu;
-        float uuu = uu * tu;
+        float uu = u * u;
+        float uuu = uu * u;
         float ttt = tt * t;
 
         Vector3 p = uuu * aP0;    //first term
         p += 3 * uu * t * aP1;    //second term
-        p += 3 * tu * tt * aP2;   //third term
+        p += 3 * u * tt * aP2;   //third term
         p += ttt * aP3;           //fourth term
 
         return p;
@@ -440,10 +440,10 @@ public static class WireMeshBuilder
             // Ring direction runs from the previous point to the next. At the ends the missing
             // neighbour is mirrored, which reduces to the end segment's direction: 2(p1 − p0) at
             // the start.
-            Vector3 single = (i > 0) ? (aSegmentPts[i - 1]) : (2 * aSegmentPts[0] - aSegmentPts[1]); //mirrored around start
+            Vector3 prev = (i > 0) ? (aSegmentPts[i - 1]) : (2 * aSegmentPts[0] - aSegmentPts[1]); //mirrored around start
             Vector3 center = aSegmentPts[i];
-            Vector3 next = (i < aSegmentPts.Count - 1) ? (aSegmentPts[i + 1]) : (2 * center - single); //mirrored around end
-            Vector3 dirCur = Vector3.Normalize(next - single);
+            Vector3 next = (i < aSegmentPts.Count - 1) ? (aSegmentPts[i + 1]) : (2 * center - prev); //mirrored around end
+            Vector3 dirCur = Vector3.Normalize(next - prev);
 
             // Each ring's rotation comes from its own direction alone. It is kept outside the loop
             // so the end cap reuses the last ring's rotation.
@@ -451,22 +451,22 @@ public static class WireMeshBuilder
 
             if (!noCaps && i == 0)
             {
-                Vector3 capNormile = Vector3.Normalize(aSegmentPts[0] - aSegmentPts[1]);
+                Vector3 capNormal = Vector3.Normalize(aSegmentPts[0] - aSegmentPts[1]);
 
                 // Start cap layout: centre at 0, then the ring, then the first rim point repeated,
                 // fanned as (0, j+2, j+1).
                 Vector3 centerPoint = aSegmentPts[0];
-                builder.AddVert(centerPoint, capNormile, Vector3.zero, Color.white);
+                builder.AddVert(centerPoint, capNormal, Vector3.zero, Color.white);
                 ++centerPointer;
                 for (int j = 0; j < aNumCircleDivisions; j++)
                 {
                     float angle = (float)j / (float)aNumCircleDivisions * Mathf.PI * 2.0f;
                     Vector3 offset = curRotation * new Vector3(Mathf.Cos(angle), Mathf.Sin(angle));
-                    builder.AddVert(centerPoint + 0.5f * aDiameter * offset, capNormile, Vector3.zero, Color.white);
+                    builder.AddVert(centerPoint + 0.5f * aDiameter * offset, capNormal, Vector3.zero, Color.white);
                     ++centerPointer;
                 }
                 Vector3 firstAngleOffset = curRotation * new Vector3(1, 0);
-                builder.AddVert(centerPoint + 0.5f * aDiameter * firstAngleOffset, capNormile, Vector3.zero, Color.white);
+                builder.AddVert(centerPoint + 0.5f * aDiameter * firstAngleOffset, capNormal, Vector3.zero, Color.white);
                 ++centerPointer;
 
                 for (int j = 0; j < aNumCircleDivisions; j++)
@@ -516,19 +516,19 @@ public static class WireMeshBuilder
 
         if (!noCaps)
         {
-            Vector3 finalNormile = Vector3.Normalize(aSegmentPts[aSegmentPts.Count - 1] - aSegmentPts[aSegmentPts.Count - 2]);
+            Vector3 finalNormal = Vector3.Normalize(aSegmentPts[aSegmentPts.Count - 1] - aSegmentPts[aSegmentPts.Count - 2]);
             Vector3 finalPoint = aSegmentPts[aSegmentPts.Count - 1];
             for (int j = 0; j < aNumCircleDivisions; j++)
             {
                 float angle = (float)j / (float)aNumCircleDivisions * Mathf.PI * 2.0f;
                 Vector3 offset = curRotation * new Vector3(Mathf.Cos(angle), Mathf.Sin(angle));
-                builder.AddVert(finalPoint + 0.5f * aDiameter * offset, finalNormile, Vector3.zero, Color.white);
+                builder.AddVert(finalPoint + 0.5f * aDiameter * offset, finalNormal, Vector3.zero, Color.white);
                 ++centerPointer;
             }
             Vector3 finalAngleOffset = curRotation * new Vector3(1, 0);
-            builder.AddVert(finalPoint + 0.5f * aDiameter * finalAngleOffset, finalNormile, Vector3.zero, Color.white);
+            builder.AddVert(finalPoint + 0.5f * aDiameter * finalAngleOffset, finalNormal, Vector3.zero, Color.white);
             ++centerPointer;
-            builder.AddVert(finalPoint, finalNormile, Vector3.zero, Color.white);
+            builder.AddVert(finalPoint, finalNormal, Vector3.zero, Color.white);
             ++centerPointer;
 
             // The cap ring starts divisions + 2 before the end, since its repeated rim point and
