@@ -29,24 +29,23 @@ public class LevelSelectImage : MonoBehaviour, IPointerEnterHandler, IPointerExi
             _Border.color = Level.BorderColor;
 
             GetComponent<Animator>().SetBool("Visible", true);
-            // SolveState 0 is locked, 1 is the next playable level, 2 is defused; being the next
-            // level overrides defused.
-            int solveStateInt = 0;
+            // Being the next level overrides defused.
+            int solveStateInt = (int)Levels.LevelStats.SolveState.Locked;
             switch (Level.Stats.CurrentAccess)
             {
                 case PersistentLevelInfo.Access.Completed:
                 case PersistentLevelInfo.Access.Aced:
-                    solveStateInt = 2;
+                    solveStateInt = (int)Levels.LevelStats.SolveState.Solved;
                     break;
                 case PersistentLevelInfo.Access.Unavailable:
-                    solveStateInt = 0;
+                    solveStateInt = (int)Levels.LevelStats.SolveState.Locked;
                     break;
                 default:
                     break;
             }
             if (_LevelIndex == MetaGame.Instance.NextLevelIndex)
             {
-                solveStateInt = 1;
+                solveStateInt = (int)Levels.LevelStats.SolveState.Next;
             }
             GetComponent<Animator>().SetInteger("SolveState", solveStateInt);
         }
