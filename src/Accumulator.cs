@@ -140,7 +140,7 @@ public sealed class Accumulator : PartBase
             
             for (int i = _BarsRoot.childCount; i < _TotalBarCount; i++)
 			{
-				var bar = (Transform)Instantiate(_BarsRoot.GetChild(0));
+				var bar = Instantiate(_BarsRoot.GetChild(0));
 				bar.SetParent(_BarsRoot, false);
             }
 

@@ -27,7 +27,7 @@ public sealed class AndGate : PartBase
 	protected override bool ComputeOutputState ()
 	{
 		// True only when every input is on.
-		return LastInputStates.All(i => i.State == true);
+		return LastInputStates.All(i => i.State);
 	}
 
 	protected override void Start()

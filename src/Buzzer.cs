@@ -32,7 +32,7 @@ public sealed class Buzzer : PartBase
 
 	protected override bool ComputeOutputState ()
 	{
-		return LastInputStates.First().State == true;
+		return LastInputStates.First().State;
 	}
 
 	/// <summary>

@@ -38,7 +38,7 @@ public class Circuit : MonoBehaviour
 		{
 			// Always reports false outside play mode, so edit-mode code never sees the board as
 			// ticking.
-			return Application.isPlaying ? _Heartbeats : false;
+			return Application.isPlaying && _Heartbeats;
 		}
 		set
 		{
@@ -46,7 +46,7 @@ public class Circuit : MonoBehaviour
 			// raises nothing.
 			if (_Heartbeats != value)
 			{
-				if (value == true)
+				if (value)
 				{
 					if (OnActivateHeartbeats != null)
 					{

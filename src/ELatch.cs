@@ -41,7 +41,7 @@ public sealed class ELatch : Switch {
 		else if (_LastResetState && State)
 			SetState(false);
 		// The output follows the data input one tick late, since it is latched at end of tick.
-		_OutputState = State ? _LastInputState : false;
+		_OutputState = State && _LastInputState;
 	}
 
 	private void OnEnable() {

@@ -40,9 +40,7 @@ public class FlipFlop : PartBase {
 		// The next state is only computed here; it takes effect at end of tick, so the output lags
 		// one tick behind the inputs.
 		_NextOutputState = set && (_CurrentOutputState || clock) && !reset;
-		var retstate = _CurrentOutputState;
-
-		return retstate;
+		return _CurrentOutputState;
 	}
 
 	private void OnEndOfTick() {

@@ -104,7 +104,7 @@ public class LevelSelectMenu : MonoBehaviour
 
         while (it.MoveNext()) {
             // Buttons appear one every 0.02 seconds rather than all in one frame.
-            GameObject imageObj = Instantiate(_LevelButtonPrefab, Vector3.zero, Quaternion.identity, _Grid.transform) as GameObject;
+            GameObject imageObj = Instantiate(_LevelButtonPrefab, Vector3.zero, Quaternion.identity, _Grid.transform);
             LevelSelectImage levelSelectImage = imageObj.GetComponent<LevelSelectImage>();
             levelSelectImage.LevelIndex = it;
 

@@ -100,14 +100,13 @@ public class LevelSelectMenu2 : MonoBehaviour
 		// Freshly built buttons have no layout yet, so positions would read as zero without this.
 		Canvas.ForceUpdateCanvases();
 		
-		float difference = ComputeLevelNormalizedPosition(index);
-		_ScrollRect.horizontalNormalizedPosition = difference;
+		_ScrollRect.horizontalNormalizedPosition = ComputeLevelNormalizedPosition(index);
 	}
 	
 	private IEnumerator GiveRewardsCr()
 	{
 		// Find the first level that has a reward
-		int firstRewardLevel = _Levels.FindIndex(lvl => lvl.Level.Stats.Rewarded == true);
+		int firstRewardLevel = _Levels.FindIndex(lvl => lvl.Level.Stats.Rewarded);
 
 		// Exit early because no levels have rewards
 		if (firstRewardLevel == -1)
@@ -122,7 +121,7 @@ public class LevelSelectMenu2 : MonoBehaviour
 		for(int index = firstRewardLevel; index < _Levels.Count; index++)
 		{
 			var levelCmp = _Levels[index];
-			if(levelCmp.Level.Stats.Rewarded == true)
+			if(levelCmp.Level.Stats.Rewarded)
 			{
 				// Rewards the level with a pretty animation
 				Animator animator = levelCmp.GetComponent<Animator>();
@@ -193,12 +192,12 @@ public class LevelSelectMenu2 : MonoBehaviour
 			{
 				if(it.Group == 0)
 				{
-					var sectionSeparatorGO = Instantiate(_SectionSeparatorPrefab, Vector3.zero, Quaternion.identity, _Grid.transform) as GameObject;
+					var sectionSeparatorGO = Instantiate(_SectionSeparatorPrefab, Vector3.zero, Quaternion.identity, _Grid.transform);
 					var sectionSeparator = sectionSeparatorGO.GetComponent<SectionSeparator>();
 					sectionSeparator.SectionIterator = it;
 				}
 				
-				var groupGO = Instantiate(_LevelGroupPrefab, Vector3.zero, Quaternion.identity, _Grid.transform) as GameObject;
+				var groupGO = Instantiate(_LevelGroupPrefab, Vector3.zero, Quaternion.identity, _Grid.transform);
 				var levelGroup = groupGO.GetComponent<LevelGroup>();
 				levelGroup.GroupIterator = it;
 				
@@ -207,7 +206,7 @@ public class LevelSelectMenu2 : MonoBehaviour
 			}
 			
 			// Relies on the first item having Level 0, otherwise currentGroup is still null here.
-			var levelGO = Instantiate(_LevelButtonPrefab, Vector3.zero, Quaternion.identity, currentGroup._LevelGrid) as GameObject;
+			var levelGO = Instantiate(_LevelButtonPrefab, Vector3.zero, Quaternion.identity, currentGroup._LevelGrid);
 			var levelImage = levelGO.GetComponent<LevelSelectImage>();
 			levelImage.LevelIndex = it;
 			

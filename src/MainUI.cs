@@ -456,7 +456,7 @@ public class MainUI : MonoBehaviourSingleton<MainUI>
 		
 		// The sprites are chosen after the 0.4 s wait, so IsNewGame is read then and not when the
 		// coroutine started.
-		if(MetaGame.Instance.IsNewGame == true)
+		if(MetaGame.Instance.IsNewGame)
 		{
 			// Initial game state
 			_NewGameShadowImage.sprite = _NewGameShadowSprite;

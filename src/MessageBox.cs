@@ -110,7 +110,7 @@ public class MessageBox : MonoBehaviour
 		_Animator.SetBool("Visible", true);
 
 		// Wait for the mouse to select any button
-		while(closeMessageBox == false)
+		while(!closeMessageBox)
 		{
 			yield return null;
 		}

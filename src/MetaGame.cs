@@ -346,7 +346,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
 
     if (Input.GetKeyDown(KeyCode.Escape)) {
       // Escape toggles pause during play. On the main menu it asks to quit instead.
-      if (false == _MainUI.MainMenuActive) {
+      if (!_MainUI.MainMenuActive) {
         if (!IsPaused) {
           PauseGame();
         } else {
@@ -935,7 +935,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame> {
     float duration = 0.5f;
     // The wait and the callback still run in capture mode; only the snapshot change is skipped.
     if (!CaptureMode) {
-        _MasterMixer.TransitionToSnapshots(new AudioMixerSnapshot[] { snapshot }, new float[] { 1f }, 0.5f);
+        _MasterMixer.TransitionToSnapshots(new AudioMixerSnapshot[] { snapshot }, new float[] { 1f }, duration);
     }
 
     yield return new WaitForSeconds(duration);

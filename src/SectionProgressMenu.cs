@@ -115,7 +115,7 @@ public class SectionProgressMenu : MonoBehaviour
 		_Sections = new System.Collections.Generic.List<ProgressSection>();
 		foreach (LevelsSection section in MetaGame.Instance.Levels.Sections)
 		{
-			ProgressSection progress = Instantiate(_SectionPrefab, Vector3.zero, Quaternion.identity,  _SectionsRoot) as ProgressSection;
+			ProgressSection progress = Instantiate(_SectionPrefab, Vector3.zero, Quaternion.identity,  _SectionsRoot);
 
 			progress.SetFromSection(section);
 			_Sections.Add(progress);
